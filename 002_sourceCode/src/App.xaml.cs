@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace LanreRa
+{
+    public partial class App : Application
+    {
+    }
+}

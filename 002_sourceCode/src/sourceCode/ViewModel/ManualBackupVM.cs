@@ -1,0 +1,12 @@
+using LanreRa.Utilities;
+
+namespace LanreRa.ViewModel
+{
+    class ManualBackupVM : ViewModelBase
+    {
+        public ManualBackupVM()
+        {
+
+        }
+    }
+}
