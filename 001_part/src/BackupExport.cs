@@ -14,9 +14,9 @@ namespace AutoBackup
             string PathServer = PathDirectory(serverDirectory) + $"{sourceName}" + ".info";
             string PreparationClient = PathDirectory(clientDirectory) + $"{sourceName}";
             string PathClient = PathDirectory(serverDirectory) + $"{sourceName}" + ".info";
-            string PathClientTo = PathDirectory(clientDirectory) + $"{sourceName}" + "\\" + $"{backUpName}" + ".info";
+            string PathClientTo = PathDirectory(clientDirectory) + $"{sourceName}" + Path.DirectorySeparatorChar + $"{backUpName}" + ".info";
             string LocationServer = PathDirectory(serverDirectory) + $"{sourceName}";
-            string LocationClient = PathDirectory(clientDirectory) + $"{sourceName}" + "\\" + $"{backUpName}";
+            string LocationClient = PathDirectory(clientDirectory) + $"{sourceName}" + Path.DirectorySeparatorChar + $"{backUpName}";
             Console.WriteLine("");
             Console.WriteLine("BACKUP RECORDING:");
             Console.Write("[*] Export Recording        : ");
@@ -115,13 +115,13 @@ namespace AutoBackup
 
         private string PathDirectory(string pathDirectory)
         {
-            if (pathDirectory.EndsWith("\\"))
+            if (pathDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 return pathDirectory;
             }
             else
             {
-                return pathDirectory + @"\";
+                return pathDirectory + Path.DirectorySeparatorChar;
             }
         }
 

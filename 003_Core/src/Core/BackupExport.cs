@@ -16,9 +16,9 @@ namespace ManualBackup
             string pathServerRecordingInfo = PathDirectory(serverDirectory) + sourceName + ".info";
             string pathClientRecording = PathDirectory(clientDirectory) + sourceName;
             string sourceInfo = PathDirectory(serverDirectory) + sourceName + ".info";
-            string destInfo = PathDirectory(clientDirectory) + sourceName + @"\" + backUpName + ".info";
+            string destInfo = PathDirectory(clientDirectory) + sourceName + Path.DirectorySeparatorChar + backUpName + ".info";
             string sourceDirectory = PathDirectory(serverDirectory) + sourceName;
-            string destDirectory = PathDirectory(clientDirectory) + sourceName + @"\" + backUpName;
+            string destDirectory = PathDirectory(clientDirectory) + sourceName + Path.DirectorySeparatorChar + backUpName;
 
             Console.WriteLine("");
 
@@ -111,13 +111,13 @@ namespace ManualBackup
 
         private string PathDirectory(string pathDirectory)
         {
-            if (pathDirectory.EndsWith(@"\"))
+            if (pathDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 return pathDirectory;
             }
             else
             {
-                return pathDirectory + @"\";
+                return pathDirectory + Path.DirectorySeparatorChar;
             }
         }
 
