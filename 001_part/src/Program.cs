@@ -13,6 +13,7 @@ namespace AutoBackup
 
         static void Main()
         {
+            XmlConfigurator.Configure();
             Console.Title = "Backup Recording Automatic";
             Console.WriteLine($"BVMS Backup Recording [Version 1.0.0.1]\r\n(c) Northwind Solutions. All rights reserved.");
             Console.WriteLine("");

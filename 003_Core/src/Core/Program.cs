@@ -11,6 +11,7 @@ namespace ManualBackup
 
         static void Main()
         {
+            log4net.Config.XmlConfigurator.Configure();
             Console.Title = "Backup Recording Manual";
             Console.WriteLine("BVMS Backup Recording [Version 1.0.0.1]\r\n(c) PT Sample Vendor. All rights reserved.");
             Console.WriteLine("");
