@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace LanreRa.View
+{
+    public partial class Setting : UserControl
+    {
+        public Setting()
+        {
+            InitializeComponent();
+        }
+    }
+}
