@@ -40,6 +40,7 @@ namespace LanreRa.View
                 {
                     cm.IsSelected = oIsSelected;
                 }
+                CameraList.Items.Refresh();
             }
         }
 
@@ -67,7 +68,7 @@ namespace LanreRa.View
                     }
                    
                     // 3. Serialize the list of device ids to json.
-                    string jsonName = JsonSerializer.Serialize(new { Devices = deviceIds });
+                    string jsonName = JsonSerializer.Serialize(new { Camera = deviceIds });
                     
                     // 4. Save the serialized list to disk.
                     File.WriteAllText(sFilePath, jsonName);
