@@ -65,7 +65,7 @@ namespace Bosch.Vms.SDK
 
         public IList<DeviceInfo<Camera>> GetCameraInfoList()
         {
-            return cameraInfos.ToList();
+            return cameraInfos;
         }
 
         // Writes the export as the server does: a folder Name with a file for
