@@ -73,7 +73,8 @@ namespace AutoBackup
             }
             catch(Exception ex)
             {
-                log.Info("An error occurred: " + ex.Message);
+                LoadingThread.Abort();
+                throw new Exception("An error occurred: " + ex.Message, ex);
             }
 
 

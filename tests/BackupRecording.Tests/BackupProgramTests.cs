@@ -66,6 +66,23 @@ namespace BackupRecording.Tests
             }
         }
 
+        [Theory]
+        [InlineData("AutoBackup", "Config.json", null)]
+        [InlineData("ManualBackup", "ManualBackupConfig.json", "25/11/2026")]
+        public void ProgramsEndInAnErrorLineWhenTheBackupCannotBeWritten(string program, string config, string date)
+        {
+            using (var workspace = new Workspace())
+            {
+                // A client directory that takes no new folder, even from root.
+                workspace.WriteConfig(config, "MP4", date, "/proc");
+
+                string output = workspace.Run(program);
+
+                Assert.Contains("[ERROR]: An error occurred: ", output);
+                Assert.Contains("ERROR " + program + ".Program - An error occurred: ", File.ReadAllText(Workspace.LogFile(program)));
+            }
+        }
+
         private static void AssertBackedUp(Workspace workspace, string namePrefix, string format)
         {
             string backup = Assert.Single(Directory.GetDirectories(workspace.ClientDirectory));

@@ -40,13 +40,13 @@ namespace BackupRecording.Tests
             File.WriteAllText(Path.Combine(Root, @"C:\ProgramData\BackupRecording\" + fileName), json);
         }
 
-        public void WriteConfig(string fileName, string exportFormat, string date = null)
+        public void WriteConfig(string fileName, string exportFormat, string date = null, string clientDirectory = null)
         {
             WriteSetting(fileName, JsonSerializer.Serialize(new
             {
                 ServerAddress = "127.0.0.1", Port = "5390", User = "admin", Password = "secret",
                 SourceName = "Daily", TargetDirectory = ServerDirectory, ExportFormat = exportFormat,
-                StartTime = "08:00:00", EndTime = "17:30:00", ServerDirectory, ClientDirectory, Date = date
+                StartTime = "08:00:00", EndTime = "17:30:00", ServerDirectory, ClientDirectory = clientDirectory ?? ClientDirectory, Date = date
             }));
         }
 

@@ -74,7 +74,8 @@ namespace ManualBackup
             }
             catch (Exception e)
             {
-                log.Info("An error occurred: " + e.Message);
+                dotThread.Abort();
+                throw new Exception("An error occurred: " + e.Message, e);
             }
             dotThread.Abort();
         }
