@@ -2,6 +2,7 @@ using log4net;
 using System;
 using Bosch.Vms.SDK;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -25,8 +26,8 @@ namespace AutoBackup
             string ServerAddress = ServerAddressPort(Config.ServerAddress, Config.Port);
             string User = Config.User;
             string Password = Config.Password;
-            string startTime = $"{yesterday.ToString("dd/MM/yyyy")}" + " " + $"{Config.StartTime}";
-            string endTime = $"{yesterday.ToString("dd/MM/yyyy")}" + " " + $"{Config.EndTime}";
+            string startTime = $"{yesterday.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}" + " " + $"{Config.StartTime}";
+            string endTime = $"{yesterday.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}" + " " + $"{Config.EndTime}";
             string Name = $"{Config.SourceName}" + "_from_" + $"{ConvertDateTime(startTime).ToString("dd-MMM-yyyy_hh.mm.ss_tt")}" + "_to_" + $"{ConvertDateTime(endTime).ToString("dd-MMM-yyyy_hh.mm.ss_tt")}" + "_backup_at_" + $"{currentTime.ToString("dd-MMM-yyyy_hh.mm.ss_tt")}";
 
             Console.WriteLine("BVMS INFORMATION:");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -7,17 +8,19 @@ namespace BackupRecording.Tests
 {
     public class BackupProgramTests
     {
-        [Fact]
-        public void AutoBackupMovesYesterdaysExportOfTheSelectedCamerasToTheClient()
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")] // writes dates as 10.12.2026
+        public void AutoBackupMovesYesterdaysExportOfTheSelectedCamerasToTheClient(string culture)
         {
             using (var workspace = new Workspace())
             {
                 workspace.WriteConfig("Config.json", "MP4");
 
-                workspace.Run("AutoBackup");
+                workspace.Run("AutoBackup", culture.Replace('-', '_') + ".UTF-8");
 
-                string day = DateTime.Now.AddDays(-1).ToString("dd-MMM-yyyy");
-                AssertBackedUp(workspace, $"Daily_from_{day}_08.00.00_AM_to_{day}_05.30.00_PM_backup_at_", "Mp4File");
+                string Time(double hours) => DateTime.Today.AddDays(-1).AddHours(hours).ToString("dd-MMM-yyyy_hh.mm.ss_tt", new CultureInfo(culture));
+                AssertBackedUp(workspace, $"Daily_from_{Time(8)}_to_{Time(17.5)}_backup_at_", "Mp4File");
                 string log = File.ReadAllText(Workspace.LogFile("AutoBackup"));
                 Assert.Contains("INFO  AutoBackup.CameraExport - Parking", log);
                 Assert.Contains("INFO  AutoBackup.BackupExport - Backup export recording [FINISHED]", log);

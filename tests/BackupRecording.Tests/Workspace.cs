@@ -66,8 +66,8 @@ namespace BackupRecording.Tests
         }
 
         // Starts the program's .exe under Mono here, standard input closed, on a
-        // new log; returns what it printed.
-        public string Run(string program)
+        // new log, in the locale lang if given; returns what it printed.
+        public string Run(string program, string lang = null)
         {
             File.Delete(LogFile(program));
             var start = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program)}.exe\"")
@@ -78,6 +78,10 @@ namespace BackupRecording.Tests
                 RedirectStandardOutput = true
             };
             start.EnvironmentVariables["BVMS_CAMERAS"] = CamerasFile;
+            if (lang != null)
+            {
+                start.EnvironmentVariables["LC_ALL"] = lang;
+            }
             using (Process process = Process.Start(start))
             {
                 process.StandardInput.Close();
