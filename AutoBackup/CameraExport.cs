@@ -69,15 +69,15 @@ namespace AutoBackup
 
             if (Config.ExportFormat == "Native")
             {
-                exportFormat = ExportFormat.Dvr;
+                exportFormat = ExportFormat.Native;
             }
             else if(Config.ExportFormat == "MP4")
             {
-                exportFormat = ExportFormat.Mp4File;
+                exportFormat = ExportFormat.Mp4;
             }
             else
             {
-                exportFormat = ExportFormat.MatroskaFile;
+                exportFormat = ExportFormat.Mov;
             }
 
             //Set export parameter

@@ -19,9 +19,6 @@ namespace Bosch.Vms.SDK
 
     public enum ExportFormat
     {
-        Dvr,
-        Mp4File,
-        MatroskaFile,
         Native,
         Mp4,
         Mov

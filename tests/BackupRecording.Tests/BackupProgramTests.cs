@@ -20,7 +20,7 @@ namespace BackupRecording.Tests
                 workspace.Run("AutoBackup", culture.Replace('-', '_') + ".UTF-8");
 
                 string Time(double hours) => DateTime.Today.AddDays(-1).AddHours(hours).ToString("dd-MMM-yyyy_hh.mm.ss_tt", new CultureInfo(culture));
-                AssertBackedUp(workspace, $"Daily_from_{Time(8)}_to_{Time(17.5)}_backup_at_", "Mp4File");
+                AssertBackedUp(workspace, $"Daily_from_{Time(8)}_to_{Time(17.5)}_backup_at_", "Mp4");
                 string log = File.ReadAllText(Workspace.LogFile("AutoBackup"));
                 Assert.Contains("INFO  AutoBackup.CameraExport - Parking", log);
                 Assert.Contains("INFO  AutoBackup.BackupExport - Backup export recording [FINISHED]", log);
