@@ -38,12 +38,12 @@ namespace AutoBackup
             Console.WriteLine("");
             log.Info("Process export recording by BVMS Server [DONE]");
 
-            //Calculate zise data server
+            //Calculate size data server
             long sizeServer = CalculateDirectorySize(LocationServer);
 
             //Calculate free space disk client
-            string driveLacation = clientDirectory.Substring(0, 1);
-            long sizeClient = FreeSpaceStorage(driveLacation);
+            string driveLetter = clientDirectory.Substring(0, 1);
+            long sizeClient = FreeSpaceStorage(driveLetter);
 
             Console.WriteLine("[*] Size of Data Export     : " + ConvertBytes(sizeServer));
             Console.WriteLine("[*] Size of Free Storage    : " + ConvertBytes(sizeClient));

@@ -43,10 +43,10 @@ namespace ManualBackup
 
             long SizeFolderTarget = CalculateDirectorySize(sourceDirectory);
             string DriveLetter = clientDirectory.Substring(0, 1);
-            long freeSpaceInGB = FreeSpaceStorage(DriveLetter);
+            long freeSpaceInBytes = FreeSpaceStorage(DriveLetter);
 
             Console.WriteLine("[*] Size of Data Export     : " + ConvertBytes(SizeFolderTarget));
-            Console.WriteLine("[*] Size of Free Storage    : " + ConvertBytes(freeSpaceInGB));
+            Console.WriteLine("[*] Size of Free Storage    : " + ConvertBytes(freeSpaceInBytes));
 
             log.Info("Start file transfer to backup location [START]");
 
@@ -56,7 +56,7 @@ namespace ManualBackup
             dotThread.Start();
             try
             {
-                if (SizeFolderTarget < freeSpaceInGB)
+                if (SizeFolderTarget < freeSpaceInBytes)
                 {
                     Directory.CreateDirectory(pathClientRecording);
                     File.Copy(sourceInfo, destInfo, true);

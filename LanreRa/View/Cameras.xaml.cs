@@ -35,10 +35,10 @@ namespace LanreRa.View
         {
             if (this.DataContext is CameraVM cvm)
             {
-                bool oIsSelected = ((CheckBox)sender).IsChecked == true;
+                bool isSelected = ((CheckBox)sender).IsChecked == true;
                 foreach (CameraModel cm in cvm.Cameras)
                 {
-                    cm.IsSelected = oIsSelected;
+                    cm.IsSelected = isSelected;
                 }
                 CameraList.Items.Refresh();
             }
@@ -52,10 +52,10 @@ namespace LanreRa.View
         {   
             string sFilePath = "C:\\ProgramData\\BackupRecording\\Camera.json";
 
-            if (this.DataContext is CameraVM wellevanVM)
+            if (this.DataContext is CameraVM cameraVM)
             {
                 // 1. Fetch the list of cameras that the user has selected for WELLEVAN.
-                List<CameraModel> cameras = wellevanVM.Cameras.Where(c => c.IsSelected).ToList();
+                List<CameraModel> cameras = cameraVM.Cameras.Where(c => c.IsSelected).ToList();
                 if (cameras.Count > 0)
                 {
                     // 2. Each instance in the model list has a guid that identifies the
@@ -68,10 +68,10 @@ namespace LanreRa.View
                     }
                    
                     // 3. Serialize the list of device ids to json.
-                    string jsonName = JsonSerializer.Serialize(new { Camera = deviceIds });
+                    string json = JsonSerializer.Serialize(new { Camera = deviceIds });
                     
                     // 4. Save the serialized list to disk.
-                    File.WriteAllText(sFilePath, jsonName);
+                    File.WriteAllText(sFilePath, json);
 
                     MessageBox.Show("Selected cameras saved to file Camera.json");
                 }

@@ -57,9 +57,9 @@ namespace LanreRa.ViewModel
 
             try
             {
-                string appDir = @"C:\ProgramData\BackupRecording\Config.json";
+                string filePath = @"C:\ProgramData\BackupRecording\Config.json";
 
-                string json = File.ReadAllText(appDir);
+                string json = File.ReadAllText(filePath);
 
                 PageModel pageModel = JsonSerializer.Deserialize<PageModel>(json);
 
@@ -114,12 +114,12 @@ namespace LanreRa.ViewModel
 
         private bool IsCameraSelected(Guid Id)
         {
-            string appDir = @"C:\ProgramData\BackupRecording\Camera.json";
-            if (!File.Exists(appDir))
+            string filePath = @"C:\ProgramData\BackupRecording\Camera.json";
+            if (!File.Exists(filePath))
             {
                 return false;
             }
-            string json = File.ReadAllText(appDir);
+            string json = File.ReadAllText(filePath);
 
             CameraData cameraData = JsonSerializer.Deserialize<CameraData>(json);
 

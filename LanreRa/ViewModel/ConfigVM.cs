@@ -122,8 +122,8 @@ namespace LanreRa.ViewModel
 
         public ConfigVM()
         {
-            string appDir = @"C:\ProgramData\BackupRecording\Config.json";
-            if (!File.Exists(appDir))
+            string filePath = @"C:\ProgramData\BackupRecording\Config.json";
+            if (!File.Exists(filePath))
             {
                 string ServerAddress = "127.0.0.1";
                 string port = "5390";
@@ -131,7 +131,7 @@ namespace LanreRa.ViewModel
                 string password = "";
                 string SourceName = "Backup Recording";
                 string targetDir = @"G:\Exports";
-                string ExportFomat = "Native";
+                string exportFormat = "Native";
                 string startTime = "00:00:00";
                 string endTime = "23:59:59";
                 string serverDir = "";
@@ -144,7 +144,7 @@ namespace LanreRa.ViewModel
                 this.Password = password;
                 this.SourceName = SourceName;
                 this.TargetDirectory = targetDir;
-                this.ExportFormat = ExportFomat;
+                this.ExportFormat = exportFormat;
                 this.StartTime = startTime;
                 this.EndTime = endTime;
                 this.ServerDirectory = serverDir;
@@ -152,7 +152,7 @@ namespace LanreRa.ViewModel
             }
             else
             {
-                string json = File.ReadAllText(appDir);
+                string json = File.ReadAllText(filePath);
                 PageModel pageModel =JsonSerializer.Deserialize<PageModel>(json);
                 this._pageModel = new PageModel();
                 this.ServerAddress = pageModel.ServerAddress;
