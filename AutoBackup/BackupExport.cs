@@ -13,7 +13,6 @@ namespace AutoBackup
         {
             string PathServer = PathDirectory(serverDirectory) + $"{sourceName}" + ".info";
             string PreparationClient = PathDirectory(clientDirectory) + $"{sourceName}";
-            string PathClient = PathDirectory(serverDirectory) + $"{sourceName}" + ".info";
             string PathClientTo = PathDirectory(clientDirectory) + $"{sourceName}" + Path.DirectorySeparatorChar + $"{backUpName}" + ".info";
             string LocationServer = PathDirectory(serverDirectory) + $"{sourceName}";
             string LocationClient = PathDirectory(clientDirectory) + $"{sourceName}" + Path.DirectorySeparatorChar + $"{backUpName}";
@@ -58,15 +57,15 @@ namespace AutoBackup
                 if (sizeServer < sizeClient)
                 {
                     Directory.CreateDirectory(PreparationClient);
-                    File.Copy(PathClient, PathClientTo, true);
+                    File.Copy(PathServer, PathClientTo, true);
                     CopyDirectory(LocationServer, LocationClient);
-                    File.Delete(PathClient);
+                    File.Delete(PathServer);
                     Directory.Delete(LocationServer, true);
                     log.Info("Backup export recording [FINISHED]");
                 }
                 else
                 {
-                    File.Delete(PathClient);
+                    File.Delete(PathServer);
                     Directory.Delete(LocationServer, true);
                     throw new Exception("Disk space is not enough for backup.");
                 }
@@ -159,9 +158,7 @@ namespace AutoBackup
 
             if (driveInfo.IsReady)
             {
-                long freeSpaceInBytes = driveInfo.AvailableFreeSpace;
-
-                return freeSpaceInBytes;
+                return driveInfo.AvailableFreeSpace;
             }
             else
             {

@@ -102,7 +102,7 @@ namespace AutoBackup
 
         private DateTime ConvertDateTime(string inputString)
         {
-            string[] dateParts = inputString.Split(new char[] { '/', ' ', ':', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] dateParts = inputString.Split(new char[] { '/', ' ', ':' }, StringSplitOptions.RemoveEmptyEntries);
             int[] dateValues = new int[dateParts.Length];
 
             for (int i = 0; i < dateParts.Length; i++)

@@ -45,7 +45,7 @@ namespace AutoBackup
                 }
 
                 //Executed Command.
-                CameraExport cameraExport = new CameraExport(Config);
+                new CameraExport(Config);
 
                 //Finished Program.
                 Console.WriteLine("");

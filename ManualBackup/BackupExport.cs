@@ -13,7 +13,6 @@ namespace ManualBackup
 
         public BackupExport(string serverDirectory, string clientDirectory, string sourceName, string backUpName)
         {
-            string pathServerRecordingInfo = PathDirectory(serverDirectory) + sourceName + ".info";
             string pathClientRecording = PathDirectory(clientDirectory) + sourceName;
             string sourceInfo = PathDirectory(serverDirectory) + sourceName + ".info";
             string destInfo = PathDirectory(clientDirectory) + sourceName + Path.DirectorySeparatorChar + backUpName + ".info";
@@ -24,7 +23,7 @@ namespace ManualBackup
 
             Console.WriteLine("BACKUP RECORDING:");
             Console.Write("[*] Export Recording        : ");
-            while (!File.Exists(pathServerRecordingInfo))
+            while (!File.Exists(sourceInfo))
             {
                 if (Directory.Exists(sourceDirectory))
                 {
@@ -155,10 +154,7 @@ namespace ManualBackup
 
             if (driveInfo.IsReady)
             {
-                long totalFreeSpace = driveInfo.AvailableFreeSpace;
-                long freeSpaceInGB = totalFreeSpace / (1024 * 1024 * 1024);
-
-                return totalFreeSpace;
+                return driveInfo.AvailableFreeSpace;
             }
             else
             {

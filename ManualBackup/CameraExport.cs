@@ -91,7 +91,7 @@ namespace ManualBackup
 
         private DateTime ConvertDateTime(string inputString)
         {
-            string[] parts = inputString.Split(new[] { '/', ' ', ':', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = inputString.Split(new[] { '/', ' ', ':' }, StringSplitOptions.RemoveEmptyEntries);
             int[] numbers = new int[parts.Length];
 
             for (int i = 0; i < parts.Length; i++)
@@ -102,8 +102,7 @@ namespace ManualBackup
                 }
             }
 
-            DateTime selectedDateTime = new DateTime(numbers[2], numbers[1], numbers[0], numbers[3], numbers[4], numbers[5]);
-            return selectedDateTime;
+            return new DateTime(numbers[2], numbers[1], numbers[0], numbers[3], numbers[4], numbers[5]);
         }
 
         public class CameraData
@@ -125,8 +124,7 @@ namespace ManualBackup
 
         private string ServerAddressPort(string ip, string port)
         {
-            string result = ip + ":" + port;
-            return result;
+            return ip + ":" + port;
 
         }
     }

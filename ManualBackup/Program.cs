@@ -37,7 +37,7 @@ namespace ManualBackup
                     throw new Exception("Directory or Path Folder " + ClientDirectory + " is not found.");
                 }
 
-                CameraExport exportJob = new CameraExport(Config);
+                new CameraExport(Config);
                 Console.WriteLine("");
                 Console.WriteLine("===================== END =======================");
                 Console.WriteLine("");

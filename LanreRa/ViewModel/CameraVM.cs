@@ -63,11 +63,7 @@ namespace LanreRa.ViewModel
 
                 PageModel pageModel = JsonSerializer.Deserialize<PageModel>(json);
 
-                string ServerAddress = pageModel.ServerAddress;
-                string User = pageModel.User;
-                string Password = pageModel.Password;
-
-                this.ServerApi = new Bosch.Vms.SDK.RemoteServerApi(ServerAddress, User, Password);
+                this.ServerApi = new RemoteServerApi(pageModel.ServerAddress, pageModel.User, pageModel.Password);
 
                 ICameraManager cameraManager = ServerApi.CameraManager;
                 IList<DeviceInfo<Camera>> allCamera = cameraManager.GetCameraInfoList();

@@ -125,30 +125,18 @@ namespace LanreRa.ViewModel
             string filePath = @"C:\ProgramData\BackupRecording\Config.json";
             if (!File.Exists(filePath))
             {
-                string ServerAddress = "127.0.0.1";
-                string port = "5390";
-                string user = "BVMS_User_Admin";
-                string password = "";
-                string SourceName = "Backup Recording";
-                string targetDir = @"G:\Exports";
-                string exportFormat = "Native";
-                string startTime = "00:00:00";
-                string endTime = "23:59:59";
-                string serverDir = "";
-                string ClientDir = "";
-
                 this._pageModel = new PageModel();
-                this.ServerAddress = ServerAddress;
-                this.Port = port;
-                this.User = user;
-                this.Password = password;
-                this.SourceName = SourceName;
-                this.TargetDirectory = targetDir;
-                this.ExportFormat = exportFormat;
-                this.StartTime = startTime;
-                this.EndTime = endTime;
-                this.ServerDirectory = serverDir;
-                this.ClientDirectory = ClientDir;
+                this.ServerAddress = "127.0.0.1";
+                this.Port = "5390";
+                this.User = "BVMS_User_Admin";
+                this.Password = "";
+                this.SourceName = "Backup Recording";
+                this.TargetDirectory = @"G:\Exports";
+                this.ExportFormat = "Native";
+                this.StartTime = "00:00:00";
+                this.EndTime = "23:59:59";
+                this.ServerDirectory = "";
+                this.ClientDirectory = "";
             }
             else
             {
