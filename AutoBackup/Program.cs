@@ -1,4 +1,3 @@
-using Bosch.Vms.SDK;
 using log4net;
 using log4net.Config;
 using System;

@@ -1,7 +1,5 @@
-using Bosch.Vms.SDK;
 using log4net;
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 

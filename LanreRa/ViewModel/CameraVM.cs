@@ -1,4 +1,3 @@
-using Bosch.Vms;
 using Bosch.Vms.SDK;
 using LanreRa.Model;
 using LanreRa.Utilities;
@@ -9,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
-using System.Windows;
 
 namespace LanreRa.ViewModel
 {

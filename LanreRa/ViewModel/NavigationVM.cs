@@ -1,6 +1,4 @@
-using LanreRa.Model;
 using LanreRa.Utilities;
-using System.Windows;
 using System.Windows.Input;
 
 namespace LanreRa.ViewModel
