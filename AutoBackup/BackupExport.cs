@@ -72,12 +72,12 @@ namespace AutoBackup
             }
             catch(Exception ex)
             {
-                LoadingThread.Abort();
                 throw new Exception("An error occurred: " + ex.Message, ex);
             }
-
-
-            LoadingThread.Abort();
+            finally
+            {
+                LoadingThread.Abort();
+            }
         }
 
         private void CopyDirectory(string sourceDir, string destDir)

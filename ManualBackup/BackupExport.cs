@@ -71,10 +71,12 @@ namespace ManualBackup
             }
             catch (Exception e)
             {
-                dotThread.Abort();
                 throw new Exception("An error occurred: " + e.Message, e);
             }
-            dotThread.Abort();
+            finally
+            {
+                dotThread.Abort();
+            }
         }
 
         private void CopyDirectory(string sourceDir, string destDir)
